@@ -1,41 +1,188 @@
-using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
+/// <summary>
+/// Each job of the game, driven through CatInput's messages on the example's scene.
+/// </summary>
 public class CatTests
 {
-    private static T Add<T>(GameObject owner, params object[] fields) where T : Component, new()
+    private readonly Scene scene = new Scene();
+
+    private static float Flat(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, 0f, a.z - b.z).magnitude;
+
+    /// <summary>
+    /// How far the paw swings over a third of a second.
+    /// </summary>
+    private static float Swing(Transform paw)
     {
-        var component = owner.AddComponent<T>();
-        for (var i = 0; i < fields.Length; i += 2)
+        var angles = Enumerable.Range(0, 20).Select(_ =>
         {
-            typeof(T).GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, fields[i + 1]);
-        }
-        return component;
+            Host.Frame(1f / 60f);
+            return paw.localEulerAngles.z;
+        }).ToArray();
+        return angles.Max() - angles.Min();
     }
 
     [Fact]
-    public void MeowPlaysAClipAddsACommentAndPoints()
+    public void KittenWalksTowardsTheStickTurningAndStandsWithoutIt()
     {
-        Host.Clear();
-        var pool = ScriptableObject.CreateInstance<CommentPool>();
-        pool.tag = "meow";
-        pool.pool = new List<string> { "So cute!", "Again!" };
-        var controller = Add<GameController>(new GameObject("GameController"), "commentPools", new List<CommentPool> { pool });
-        var cat = new GameObject("Cat");
-        var voice = cat.AddComponent<AudioSource>();
-        var clips = new List<AudioClip> { new AudioClip { name = "meow1" }, new AudioClip { name = "meow2" } };
-        var meowing = Add<CatMeowing>(cat, "commentsTag", "meow", "soundRandomizer", Add<SoundRandomizer>(cat, "clips", clips, "audioSource", voice));
-        var input = cat.AddComponent<CatInput>();
+        var kitten = scene.kitten.transform;
+        var paws = kitten.GetComponentsInChildren<Transform>().Skip(2).ToArray();
+        var start = kitten.position;
+        scene.Send("OnMoveInput", new Vector2(1f, 0f));
+        scene.Run(1f);
+        Assert.InRange(kitten.forward.x, 0.9f, 1f);
+        Assert.True(kitten.position.x - start.x > 0.5f);
+        Assert.InRange(Swing(paws[1]), 5f, 30f);
+
+        scene.Send("OnMoveInput", Vector2.zero);
+        scene.Run(0.1f);
+        var standing = kitten.position;
+        scene.Run(0.5f);
+        Assert.InRange(Flat(kitten.position, standing), 0f, 0.001f);
+        Assert.Equal(new[] { 340f, 20f, 345f, 15f }, paws.Select(p => (float)System.Math.Round(p.localEulerAngles.z, 2)));
+    }
+
+    [Fact]
+    public void KittenRagdollsThenGetsUpWhereItFellStraightAndWalksAgain()
+    {
+        var kitten = scene.kitten;
+        var spine = kitten.GetComponentsInChildren<Transform>()[1];
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(0.1f);
+        Assert.Null(kitten.GetComponent<Rigidbody>());
+        Assert.Null(kitten.GetComponent<CapsuleCollider>());
+        Assert.All(kitten.GetComponentsInChildren<Rigidbody>(), b => Assert.False(b.isKinematic));
+        var pose = spine.localRotation;
+        scene.Send("OnMoveInput", new Vector2(1f, 0f));
+        scene.Run(0.5f);
+        Assert.NotEqual(pose, spine.localRotation);
+
+        var fell = spine.position;
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(0.4f);
+        Assert.InRange(Flat(kitten.transform.position, fell), 0f, 0.001f);
+        Assert.NotNull(kitten.GetComponent<Rigidbody>());
+        Assert.NotNull(kitten.GetComponent<CapsuleCollider>());
+        Assert.All(kitten.GetComponentsInChildren<Rigidbody>().Skip(1), b => Assert.True(b.isKinematic));
+        scene.Run(0.5f);
+        Assert.True(Flat(kitten.transform.position, fell) > 0.3f);
+    }
+
+    [Fact]
+    public void SphereCatHoversTowardsTheStickWithItsBodyAndStopsAtTheWall()
+    {
+        scene.Send("OnMoveInput", new Vector2(0f, 1f));
+        scene.Run(3f);
+        Assert.InRange(scene.sphere.transform.position.y, 0.79f, 0.81f);
+        Assert.InRange(scene.sphere.transform.position.z, 2.45f, 2.5f);
+        Assert.InRange(Flat(scene.body.transform.position, scene.sphere.transform.position), 0f, 0.001f);
+    }
+
+    private static float JumpHeight(float hold)
+    {
+        var scene = new Scene();
+        var body = scene.body.transform;
+        scene.Send("OnJumpInput", 1f);
+        scene.Run(hold);
+        scene.Send("OnJumpInput", 0f);
+        var height = Enumerable.Range(0, 150).Max(_ =>
+        {
+            Host.Frame(1f / 60f);
+            return body.position.y;
+        });
+        Assert.False(scene.sphere.GetComponent<CatSphere>().isJumping);
+        return height;
+    }
+
+    [Fact]
+    public void SphereCatJumpsAsHighAsTheHoldGivesAndLandsOnItsSphere()
+    {
+        var half = JumpHeight(0.5f);
+        var full = JumpHeight(1f);
+        Assert.InRange(half, 0.8f, 1.2f);
+        Assert.InRange(full, half + 1f, 2.6f);
+        Assert.InRange(JumpHeight(1.5f), full - 0.02f, full + 0.02f);
+    }
+
+    [Fact]
+    public void SphereCatRefusesAJumpInTheAir()
+    {
+        var body = scene.body.GetComponent<Rigidbody>();
+        scene.Send("OnJumpInput", 1f);
+        scene.Run(0.5f);
+        scene.Send("OnJumpInput", 0f);
+        scene.Run(0.2f);
+        scene.Send("OnJumpInput", 1f);
+        scene.Send("OnJumpInput", 0f);
+        var rising = body.velocity.y;
         Host.Frame(1f / 60f);
+        Assert.True(body.velocity.y < rising);
+    }
 
-        input.SendMessage("OnMeowInput", new InputValue(1f), SendMessageOptions.DontRequireReceiver);
+    [Fact]
+    public void SphereCatRagdollsAndGetsItsJointBackOnceThePoseHasBlended()
+    {
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(0.5f);
+        Assert.Null(scene.body.GetComponent<FixedJoint>());
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(0.1f);
+        Assert.Null(scene.body.GetComponent<FixedJoint>());
+        scene.Run(0.3f);
+        Assert.NotNull(scene.body.GetComponent<FixedJoint>());
+    }
 
-        Assert.Contains(Assert.Single(controller.comments), pool.pool);
-        Assert.True(voice.isPlaying);
-        Assert.Contains(voice.clip, clips);
-        Assert.Equal(meowing.pointsForMeowing, controller.points);
+    [Fact]
+    public void SphereCatBitesTheBoxInReachCarriesItAndLetsItGo()
+    {
+        var box = scene.box.transform;
+        scene.Send("OnBiteInput", 1f);
+        scene.Send("OnMoveInput", new Vector2(0f, 1f));
+        scene.Run(0.5f);
+        Assert.Same(scene.box.GetComponent<Rigidbody>(), scene.head.GetComponent<FixedJoint>().connectedBody);
+        Assert.InRange(box.position.z, 1.2f, 1.6f);
+
+        scene.Send("OnBiteInput", 0f);
+        scene.Run(0.5f);
+        Assert.Null(scene.head.GetComponent<FixedJoint>());
+        box.position = new Vector3(5f, 0.1f, 5f);
+        scene.Send("OnBiteInput", 1f);
+        scene.Run(0.1f);
+        Assert.Null(scene.head.GetComponent<FixedJoint>());
+    }
+
+    [Fact]
+    public void WalkerEasesUpToItsSpeedOnTheGroundOnlyAndSwingsItsPaws()
+    {
+        var body = scene.walker.GetComponent<Rigidbody>();
+        var paw = scene.walker.GetComponentsInChildren<Transform>()[1];
+        Assert.InRange(Swing(paw), 0f, 0.001f);
+        scene.Send("OnMoveInput", new Vector2(0f, 1f));
+        scene.Run(0.1f);
+        Assert.InRange(body.velocity.z, 0.1f, 0.6f);
+        scene.Run(2f);
+        Assert.InRange(body.velocity.z, 1.45f, 1.5f);
+        Assert.InRange(Swing(paw), 5f, 30f);
+
+        scene.walker.transform.position += Vector3.up * 2f;
+        scene.Send("OnMoveInput", new Vector2(1f, 0f));
+        scene.Run(0.2f);
+        Assert.Equal(0f, body.velocity.x);
+        Assert.InRange(body.velocity.z, 1.45f, 1.5f);
+    }
+
+    [Fact]
+    public void MeowPlaysEachCatsClipAndTheWalkerEarnsACommentAndPoints()
+    {
+        scene.Send("OnMeowInput", 1f);
+        Assert.StartsWith("purr", scene.sphere.GetComponent<AudioSource>().clip.name);
+        Assert.StartsWith("meow", scene.walker.GetComponent<AudioSource>().clip.name);
+        Assert.True(scene.walker.GetComponent<AudioSource>().isPlaying);
+        Assert.Contains(Assert.Single(scene.gameController.comments), new[] { "So cute!", "Again, again!", "That cat has opinions." });
+        Assert.Equal(5, scene.gameController.points);
+        scene.gameController.pushTag("purr");
+        Assert.Single(scene.gameController.comments);
     }
 }

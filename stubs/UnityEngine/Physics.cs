@@ -36,6 +36,7 @@ namespace UnityEngine
         internal Vector3 angularVelocity;
         internal Vector3 force;
         internal Vector3 torque;
+        internal Vector3 start;
 
         public Vector3 position => transform.position;
 
@@ -109,7 +110,6 @@ namespace UnityEngine
         internal void Hold(float deltaTime)
         {
             var follower = connected.isKinematic ? GetComponent<Rigidbody>() : connected;
-            var start = follower.position;
             if (follower == connected)
             {
                 connected.transform.rotation = transform.rotation * turn;
@@ -120,7 +120,7 @@ namespace UnityEngine
                 transform.rotation = connected.transform.rotation * Quaternion.Inverse(turn);
                 transform.position = connected.position - transform.rotation * offset;
             }
-            follower.velocity = (follower.position - start) / deltaTime;
+            follower.velocity = (follower.position - follower.start) / deltaTime;
         }
     }
 
@@ -185,18 +185,18 @@ namespace UnityEngine
             var floors = Host.All<Collider>().Where(c => c.enabled && c.GetComponent<Rigidbody>() == null).ToList();
             foreach (var body in Host.All<Rigidbody>().ToList())
             {
+                body.start = body.position;
                 if (!body.isKinematic)
                 {
                     body.velocity += (body.force / body.mass + (body.useGravity ? gravity : Vector3.zero)) * deltaTime;
                     body.angularVelocity += body.torque / body.mass * deltaTime;
-                    var start = body.position;
                     body.transform.position += body.velocity * deltaTime;
                     if (body.constraints != RigidbodyConstraints.FreezeRotation)
                     {
                         body.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * deltaTime * 180f / MathF.PI, body.angularVelocity) * body.transform.rotation;
                     }
                     var own = body.GetComponent<Collider>();
-                    foreach (var floor in floors.Where(f => start.y >= f.Max.y && f.Contains(new Vector3(start.x, f.Max.y, start.z))))
+                    foreach (var floor in floors.Where(f => body.start.y >= f.Max.y && f.Contains(new Vector3(body.start.x, f.Max.y, body.start.z))))
                     {
                         var bottom = own != null && own.enabled ? own.Min.y : body.position.y;
                         if (bottom < floor.Max.y)
