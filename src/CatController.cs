@@ -372,12 +372,13 @@ public class CatController : MonoBehaviour
                     root.localRotation = Quaternion.Lerp(ragdollRotations[root], initialRotations[root], t / restorePosTime);
                 }
             }
-            // The last frame lands just short of t = 1, so the final pose is nearly, but not
-            // exactly, the initial one.
+            // The last frame lands just short of t = 1; RestoreStraightPosition sets the exact
+            // initial pose once the blend ends.
             t += Time.deltaTime;
             yield return null;
         }
 
+        RestoreStraightPosition();
         catState = CatState.Walk;
     }
 }

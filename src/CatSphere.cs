@@ -215,6 +215,7 @@ public class CatSphere : MonoBehaviour
     private void Land()
     {
         isJumping = false;
+        SummonDaeaeon();
         Debug.Log("Land!");
     }
 

@@ -61,8 +61,13 @@ public class CatTests
 
         var fell = spine.position;
         scene.Send("OnRagdollInput", 1f);
-        scene.Run(0.4f);
-        Assert.InRange(Flat(kitten.transform.position, fell), 0f, 0.001f);
+        var frames = 0;
+        while (!spine.localRotation.Equals(Quaternion.identity) && frames++ < 60)
+        {
+            Assert.InRange(Flat(kitten.transform.position, fell), 0f, 0.001f);
+            Host.Frame(1f / 60f);
+        }
+        Assert.All(kitten.GetComponentsInChildren<Transform>(), t => Assert.Equal(Quaternion.identity, t.localRotation));
         Assert.NotNull(kitten.GetComponent<Rigidbody>());
         Assert.NotNull(kitten.GetComponent<CapsuleCollider>());
         Assert.All(kitten.GetComponentsInChildren<Rigidbody>().Skip(1), b => Assert.True(b.isKinematic));
@@ -93,6 +98,9 @@ public class CatTests
             return body.position.y;
         });
         Assert.False(scene.sphere.GetComponent<CatSphere>().isJumping);
+        scene.Send("OnMoveInput", new Vector2(0f, 1f));
+        scene.Run(0.5f);
+        Assert.InRange(Flat(body.position, scene.sphere.transform.position), 0f, 0.001f);
         return height;
     }
 
