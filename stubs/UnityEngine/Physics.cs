@@ -58,7 +58,12 @@ namespace UnityEngine
 
         internal Vector3 Max => transform.position + transform.rotation * center + Extents;
 
-        internal Vector3 Closest(Vector3 p) => new Vector3(Math.Clamp(p.x, Min.x, Max.x), Math.Clamp(p.y, Min.y, Max.y), Math.Clamp(p.z, Min.z, Max.z));
+        internal Vector3 Closest(Vector3 p)
+        {
+            var min = Min;
+            var max = Max;
+            return new Vector3(Math.Clamp(p.x, min.x, max.x), Math.Clamp(p.y, min.y, max.y), Math.Clamp(p.z, min.z, max.z));
+        }
 
         internal bool Contains(Vector3 p) => (Closest(p) - p).sqrMagnitude == 0f;
     }
@@ -155,12 +160,14 @@ namespace UnityEngine
             var d = direction.normalized;
             foreach (var collider in Colliders(layerMask).Where(c => !c.Contains(origin)))
             {
+                var min = collider.Min - origin;
+                var max = collider.Max - origin;
                 var near = 0f;
                 var far = maxDistance;
                 for (var i = 0; i < 3; i++)
                 {
-                    var t1 = (collider.Min[i] - origin[i]) / d[i];
-                    var t2 = (collider.Max[i] - origin[i]) / d[i];
+                    var t1 = min[i] / d[i];
+                    var t2 = max[i] / d[i];
                     near = Math.Max(near, Math.Min(t1, t2));
                     far = Math.Min(far, Math.Max(t1, t2));
                 }
