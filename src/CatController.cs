@@ -144,7 +144,7 @@ public class CatController : MonoBehaviour
     /// </summary>
     private void CorrectPosition()
     {
-        transform.position += spineRb.transform.localPosition;
+        transform.position += transform.rotation * spineRb.transform.localPosition;
         spineRb.transform.localPosition = Vector3.zero;
     }
 

@@ -13,7 +13,8 @@ using UnityEngine.UIElements;
 public class CatSphere : MonoBehaviour
 {
     /// <summary>
-    /// True while the joint is attached; every toggle flips it.
+    /// True unless ragdolled: the joint is attached, or comes back when a jump lands; every toggle
+    /// flips it, except while the pose is restoring.
     /// </summary>
     private bool daeaemonIsAliveAndWell = true;
     
@@ -100,18 +101,18 @@ public class CatSphere : MonoBehaviour
     }
 
     /// <summary>
-    /// The flag is set even when airborne, so a press in the air still crouches the hover.
+    /// The flag and the start time are set even when airborne, so a press in the air still crouches
+    /// the hover and times the hold.
     /// </summary>
     public void OnPrepareJump()
     {
         preparingJumping = true;
+        prepareStartTime = Time.time;
         if (!catGround.isGrounded)
         {
             Debug.Log("wanted to prepare to jump, but is not grounded");
             return;
         }
-
-        prepareStartTime = Time.time;
     }
 
     public void OnJump()
@@ -148,7 +149,7 @@ public class CatSphere : MonoBehaviour
     
     /// <summary>
     /// The bones are made kinematic so physics cannot fight the blend, then made dynamic again and
-    /// the joint is restored once it ends.
+    /// the joint is restored once it ends, or, if a jump is still in the air, when it lands.
     /// </summary>
     private IEnumerator RestorePoseCoroutine()
     {
@@ -185,6 +186,7 @@ public class CatSphere : MonoBehaviour
         {
             if (root != catRoot)
             {
+                root.localRotation = initialRotations[root];
                 var rb = root.GetComponent<Rigidbody>();
                 if (rb != null)
                 {
@@ -194,7 +196,10 @@ public class CatSphere : MonoBehaviour
         }
 
         isRestoring = false;
-        SummonDaeaeon();
+        if (!isJumping)
+        {
+            SummonDaeaeon();
+        }
     }
 
     private void TurnOver()
@@ -215,7 +220,10 @@ public class CatSphere : MonoBehaviour
     private void Land()
     {
         isJumping = false;
-        SummonDaeaeon();
+        if (daeaemonIsAliveAndWell && !isRestoring)
+        {
+            SummonDaeaeon();
+        }
         Debug.Log("Land!");
     }
 
@@ -284,6 +292,10 @@ public class CatSphere : MonoBehaviour
 
     public void OnToggleRagdoll()
     {
+        if (isRestoring)
+        {
+            return;
+        }
         if (daeaemonIsAliveAndWell)
         {
             KillDaeaemon();

@@ -49,7 +49,10 @@ public class CatTests
     {
         var kitten = scene.kitten;
         var spine = kitten.GetComponentsInChildren<Transform>()[1];
+        scene.Send("OnMoveInput", new Vector2(1f, 0f));
+        scene.Run(1f);
         scene.Send("OnRagdollInput", 1f);
+        spine.GetComponent<Rigidbody>().AddForce(new Vector3(0f, 0f, 30f));
         scene.Run(0.1f);
         Assert.Null(kitten.GetComponent<Rigidbody>());
         Assert.Null(kitten.GetComponent<CapsuleCollider>());
@@ -67,7 +70,7 @@ public class CatTests
             Assert.InRange(Flat(kitten.transform.position, fell), 0f, 0.001f);
             Host.Frame(1f / 60f);
         }
-        Assert.All(kitten.GetComponentsInChildren<Transform>(), t => Assert.Equal(Quaternion.identity, t.localRotation));
+        Assert.All(kitten.GetComponentsInChildren<Transform>().Skip(1), t => Assert.Equal(Quaternion.identity, t.localRotation));
         Assert.NotNull(kitten.GetComponent<Rigidbody>());
         Assert.NotNull(kitten.GetComponent<CapsuleCollider>());
         Assert.All(kitten.GetComponentsInChildren<Rigidbody>().Skip(1), b => Assert.True(b.isKinematic));
@@ -140,6 +143,33 @@ public class CatTests
         Assert.Null(scene.body.GetComponent<FixedJoint>());
         scene.Run(0.3f);
         Assert.NotNull(scene.body.GetComponent<FixedJoint>());
+
+        void LeapAndRagdoll()
+        {
+            scene.Send("OnJumpInput", 1f);
+            scene.Run(1f);
+            scene.Send("OnJumpInput", 0f);
+            scene.Run(0.2f);
+            scene.Send("OnRagdollInput", 1f);
+        }
+
+        // Ragdolled in the air, the cat lands limp and gets its joint back only when it gets up.
+        LeapAndRagdoll();
+        scene.Run(2f);
+        Assert.False(scene.sphere.GetComponent<CatSphere>().isJumping);
+        Assert.Null(scene.body.GetComponent<FixedJoint>());
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(0.5f);
+        Assert.NotNull(scene.body.GetComponent<FixedJoint>());
+
+        // Got up in the air, it lands on a single joint, which the next ragdoll removes.
+        LeapAndRagdoll();
+        scene.Run(0.1f);
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(2f);
+        scene.Send("OnRagdollInput", 1f);
+        scene.Run(0.1f);
+        Assert.Null(scene.body.GetComponent<FixedJoint>());
     }
 
     [Fact]
