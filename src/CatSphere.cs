@@ -111,7 +111,6 @@ public class CatSphere : MonoBehaviour
         if (!catGround.isGrounded)
         {
             Debug.Log("wanted to prepare to jump, but is not grounded");
-            return;
         }
     }
 
