@@ -16,7 +16,7 @@ public class CatSphere : MonoBehaviour
     /// True unless ragdolled: the joint is attached, or comes back when a jump lands; every toggle
     /// flips it, except while the pose is restoring.
     /// </summary>
-    private bool daeaemonIsAliveAndWell = true;
+    private bool ragdollOff = true;
     
     private Vector2 movement;
 
@@ -129,7 +129,7 @@ public class CatSphere : MonoBehaviour
         jumpForce = Mathf.Lerp(minJumpForce, maxJumpForce, prepareJumpTime / maxJumpPrepareTime);
         
         // The joint is removed before the push so the sphere does not anchor the body.
-        KillDaeaemon();
+        RemoveJoint();
         
         catRb.AddForce(transform.up * jumpForce);
         isJumping = true;
@@ -197,7 +197,7 @@ public class CatSphere : MonoBehaviour
         isRestoring = false;
         if (!isJumping)
         {
-            SummonDaeaeon();
+            RestoreJoint();
         }
     }
 
@@ -219,9 +219,9 @@ public class CatSphere : MonoBehaviour
     private void Land()
     {
         isJumping = false;
-        if (daeaemonIsAliveAndWell && !isRestoring)
+        if (ragdollOff && !isRestoring)
         {
-            SummonDaeaeon();
+            RestoreJoint();
         }
         Debug.Log("Land!");
     }
@@ -273,7 +273,7 @@ public class CatSphere : MonoBehaviour
         }
     }
 
-    public void KillDaeaemon()
+    public void RemoveJoint()
     {
         Destroy(sphereDaeaemonSummoner.GetComponent<FixedJoint>());
     }
@@ -282,7 +282,7 @@ public class CatSphere : MonoBehaviour
     /// The sphere is snapped to the anchor before the joint is attached, so the joint locks at that
     /// offset.
     /// </summary>
-    public void SummonDaeaeon()
+    public void RestoreJoint()
     {
         rb.transform.position = sphaeraDaemonemVocatoremLocum.transform.position;
         var joint = sphereDaeaemonSummoner.AddComponent<FixedJoint>();
@@ -295,9 +295,9 @@ public class CatSphere : MonoBehaviour
         {
             return;
         }
-        if (daeaemonIsAliveAndWell)
+        if (ragdollOff)
         {
-            KillDaeaemon();
+            RemoveJoint();
             TurnOver();
         }
         else
@@ -305,7 +305,7 @@ public class CatSphere : MonoBehaviour
             StartCoroutine(RestorePoseCoroutine());
             catRb.AddForce(Vector3.up * restorePosUpForce);
         }
-        daeaemonIsAliveAndWell = !daeaemonIsAliveAndWell;
+        ragdollOff = !ragdollOff;
     }
 
     public void OnBite()
