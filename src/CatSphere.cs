@@ -9,7 +9,7 @@ using UnityEngine.UIElements;
 /// Sphere-body variant of the cat: a sphere is held to the body by a FixedJoint that is removed for
 /// jumps and ragdoll and then restored.
 /// </summary>
-[RequireComponent((typeof(CatInput)))]
+[RequireComponent(typeof(CatInput))]
 public class CatSphere : MonoBehaviour
 {
     /// <summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Sets horizontal velocity only while grounded; gravity keeps control of the vertical.
 /// </summary>
-[RequireComponent((typeof(CatInput)))]
+[RequireComponent(typeof(CatInput))]
 public class CatWalking : MonoBehaviour
 {
     private Vector2 movement = Vector2.zero;
