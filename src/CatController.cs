@@ -344,8 +344,8 @@ public class CatController : MonoBehaviour
 
             // The swing grows with input size, so with no input each paw rests at its default
             // angle.
-            var yRotation = defaultRotation + Mathf.Sin(Time.time * pawAnimationSpeed) * pawAmplitude * movement.magnitude;
-            paw.localRotation = Quaternion.Euler(new Vector3(paw.localEulerAngles.x, paw.localEulerAngles.y, yRotation));
+            var zRotation = defaultRotation + Mathf.Sin(Time.time * pawAnimationSpeed) * pawAmplitude * movement.magnitude;
+            paw.localRotation = Quaternion.Euler(new Vector3(paw.localEulerAngles.x, paw.localEulerAngles.y, zRotation));
         }
     }
 

@@ -26,9 +26,8 @@ public class PawsAnimation : MonoBehaviour
                 defaultRotation *= -1;
             }
 
-            // This value is applied on the local Z axis despite its name.
-            var yRotation = defaultRotation + Mathf.Sin(Time.time * pawAnimationSpeed) * pawAmplitude * rb.velocity.magnitude;
-            paw.localRotation = Quaternion.Euler(new Vector3(paw.localEulerAngles.x, paw.localEulerAngles.y, yRotation));
+            var zRotation = defaultRotation + Mathf.Sin(Time.time * pawAnimationSpeed) * pawAmplitude * rb.velocity.magnitude;
+            paw.localRotation = Quaternion.Euler(new Vector3(paw.localEulerAngles.x, paw.localEulerAngles.y, zRotation));
         }
     }
 
