@@ -68,10 +68,10 @@ public class CatController : MonoBehaviour
     {
         // The root's own Rigidbody is also returned here while it still exists, so it is briefly
         // made non-kinematic before being destroyed.
-        foreach (var rb in GetComponentsInChildren<Rigidbody>())
+        foreach (var body in GetComponentsInChildren<Rigidbody>())
         {
-            rb.isKinematic = false;
-            var ragdollCollider = rb.transform.GetComponent<Collider>();
+            body.isKinematic = false;
+            var ragdollCollider = body.transform.GetComponent<Collider>();
             if (ragdollCollider != null)
             {
                 ragdollCollider.enabled = true;
@@ -100,17 +100,16 @@ public class CatController : MonoBehaviour
     /// </summary>
     private void RagdollOff()
     {
-        foreach (var rb in GetComponentsInChildren<Rigidbody>())
+        foreach (var body in GetComponentsInChildren<Rigidbody>())
         {
-            rb.isKinematic = true;
-            var ragdollCollider = rb.transform.GetComponent<Collider>();
+            body.isKinematic = true;
+            var ragdollCollider = body.transform.GetComponent<Collider>();
             if (ragdollCollider != null)
             {
                 ragdollCollider.enabled = false;
             }
         }
         
-        // Inside the loop the name rb refers to the loop variable; this check uses the field.
         if (rb == null)
         {
             rb = gameObject.AddComponent<Rigidbody>();
@@ -129,11 +128,11 @@ public class CatController : MonoBehaviour
 
     private void RememberRagdollPosition()
     {
-        foreach (var root in GetComponentsInChildren<Transform>())
+        foreach (var bone in GetComponentsInChildren<Transform>())
         {
-            if (root != transform)
+            if (bone != transform)
             {
-                ragdollRotations[root] = root.localRotation;
+                ragdollRotations[bone] = bone.localRotation;
             }
         }
     }
@@ -156,11 +155,11 @@ public class CatController : MonoBehaviour
     private void RestoreStraightPosition()
     {
         SetNewRotation();
-        foreach (var root in GetComponentsInChildren<Transform>())
+        foreach (var bone in GetComponentsInChildren<Transform>())
         {
-            if (root != transform && initialRotations.ContainsKey(root))
+            if (bone != transform && initialRotations.ContainsKey(bone))
             {
-                root.localRotation = initialRotations[root];
+                bone.localRotation = initialRotations[bone];
             }
         }
     }
@@ -252,11 +251,11 @@ public class CatController : MonoBehaviour
         // Awake starts in walking mode, which also creates and configures the root Rigidbody and
         // capsule.
         RagdollOff();
-        foreach (var root in GetComponentsInChildren<Transform>())
+        foreach (var bone in GetComponentsInChildren<Transform>())
         {
-            if (root != transform)
+            if (bone != transform)
             {
-                initialRotations[root] = root.localRotation;
+                initialRotations[bone] = bone.localRotation;
             }
         }
     }
@@ -359,17 +358,17 @@ public class CatController : MonoBehaviour
         RememberRagdollPosition();
         var t = 0f;
 
-        var roots = GetComponentsInChildren<Transform>();
+        var bones = GetComponentsInChildren<Transform>();
         
         while (t < restorePosTime)
         {
-            foreach (Transform root in roots)
+            foreach (Transform bone in bones)
             {
-                if (root != transform)
+                if (bone != transform)
                 {
                     // Children added after Awake have no initial pose and would make this lookup
                     // throw.
-                    root.localRotation = Quaternion.Lerp(ragdollRotations[root], initialRotations[root], t / restorePosTime);
+                    bone.localRotation = Quaternion.Lerp(ragdollRotations[bone], initialRotations[bone], t / restorePosTime);
                 }
             }
             // The last frame lands just short of t = 1; RestoreStraightPosition sets the exact

@@ -79,11 +79,11 @@ public class CatSphere : MonoBehaviour
     private void Awake()
     {
         rb = GetComponent<Rigidbody>();
-        foreach (var root in catRoot.GetComponentsInChildren<Transform>())
+        foreach (var bone in catRoot.GetComponentsInChildren<Transform>())
         {
-            if (root != catRoot)
+            if (bone != catRoot)
             {
-                initialRotations[root] = root.localRotation;
+                initialRotations[bone] = bone.localRotation;
             }
         }
     }
@@ -137,11 +137,11 @@ public class CatSphere : MonoBehaviour
 
     private void RememberRagdollPosition()
     {
-        foreach (var root in catRoot.GetComponentsInChildren<Transform>())
+        foreach (var bone in catRoot.GetComponentsInChildren<Transform>())
         {
-            if (root != catRoot)
+            if (bone != catRoot)
             {
-                ragdollRotations[root] = root.localRotation;
+                ragdollRotations[bone] = bone.localRotation;
             }
         }
     }
@@ -156,40 +156,40 @@ public class CatSphere : MonoBehaviour
         RememberRagdollPosition();
         var t = 0f;
 
-        var roots = catRoot.GetComponentsInChildren<Transform>();
-        foreach (Transform root in roots)
+        var bones = catRoot.GetComponentsInChildren<Transform>();
+        foreach (Transform bone in bones)
         {
-            if (root != catRoot)
+            if (bone != catRoot)
             {
-                var rb = root.GetComponent<Rigidbody>();
-                if (rb != null)
+                var boneRb = bone.GetComponent<Rigidbody>();
+                if (boneRb != null)
                 {
-                    rb.isKinematic = true;
+                    boneRb.isKinematic = true;
                 }
             }
         }
         
         while (t < restorePosTime)
         {
-            foreach (Transform root in roots)
+            foreach (Transform bone in bones)
             {
-                if (root != catRoot)
+                if (bone != catRoot)
                 {
-                    root.localRotation = Quaternion.Lerp(ragdollRotations[root], initialRotations[root], t / restorePosTime);
+                    bone.localRotation = Quaternion.Lerp(ragdollRotations[bone], initialRotations[bone], t / restorePosTime);
                 }
             }
             t += Time.deltaTime;
             yield return null;
         }
-        foreach (Transform root in roots)
+        foreach (Transform bone in bones)
         {
-            if (root != catRoot)
+            if (bone != catRoot)
             {
-                root.localRotation = initialRotations[root];
-                var rb = root.GetComponent<Rigidbody>();
-                if (rb != null)
+                bone.localRotation = initialRotations[bone];
+                var boneRb = bone.GetComponent<Rigidbody>();
+                if (boneRb != null)
                 {
-                    rb.isKinematic = false;
+                    boneRb.isKinematic = false;
                 }
             }
         }
