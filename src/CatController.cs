@@ -215,8 +215,8 @@ public class CatController : MonoBehaviour
 
     private void TurnOver()
     {
-        var position = Random.Range(0, turnoverRigidbodies.Count);
-        turnoverRigidbodies[position].AddForce(transform.right * turnoverForce);
+        var index = Random.Range(0, turnoverRigidbodies.Count);
+        turnoverRigidbodies[index].AddForce(transform.right * turnoverForce);
     }
 
     /// <summary>
